@@ -241,6 +241,8 @@ public class GameTests
         Assert.Equal(0f, glow.GetFloat("_Emission"));
         Run(0.6f);
         Assert.InRange(glow.GetFloat("_Emission"), 0.05f, 0.3f);
+        Run(0.7f);
+        Assert.InRange(glow.GetFloat("_Emission"), 0.2f, 0.29f);
         MoveMouse(30f, 0f);
         for (int i = 0; i < 30 && glow.GetColor("_Color").r == 0f; i++)
         {
