@@ -55,9 +55,9 @@ public class GameController : MonoBehaviour
         if (PlayerPrefs.HasKey(LAST_LEVEL_COMPLETED_KEY))
         {
             // The stored value is the index of the completed level, so the next level is that
-            // index plus one.
+            // index plus one; after the final level it stays the final one.
             int nextLevel = PlayerPrefs.GetInt(LAST_LEVEL_COMPLETED_KEY);
-            StartScene(_levels[nextLevel+1]);
+            StartScene(_levels[Math.Min(nextLevel+1, _levels.Length-1)]);
         }
         else
         {

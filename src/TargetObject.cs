@@ -166,9 +166,9 @@ public class TargetObject: MonoBehaviour
                 if ((_currentVertex - _ray.origin).magnitude > _hitInfo.distance)
                 {
                     occlusionCount += 1;
-                    // The ratio uses the full vertex count, not the sampled count: with 100
-                    // vertices and a step of 2, 36 occluded samples are needed to pass 0.35.
-                    occlusionAmount = (float)occlusionCount / _verts.Length;
+                    // The ratio is over the sampled vertices: with 100 vertices and a step of 2,
+                    // 18 occluded samples of 50 pass 0.35.
+                    occlusionAmount = (float)occlusionCount / ((_verts.Length - 1) / vertexTraversalStep + 1);
 
                     if (occlusionAmount > maxTargetOcclusion)
                     {

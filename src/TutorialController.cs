@@ -48,8 +48,14 @@ public class TutorialController : MonoBehaviour
         {
             // Runs only when text2 is set, because the handler is removed on the first call when
             // text2 is null.
+            text2.DOKill();
             text2.DOFade(0.0f, 1.5f);
             LevelProgressController.targetRemoved -= HandleTargetRemoved;
         }
+    }
+
+    void OnDestroy()
+    {
+        LevelProgressController.targetRemoved -= HandleTargetRemoved;
     }
 }

@@ -169,7 +169,7 @@ public class Behaviour : Component
 }
 
 /// <summary>
-/// Awake, Start and Update are found by name, private or not, as Unity does.
+/// Awake, Start, Update and OnDestroy are found by name, private or not, as Unity does.
 /// </summary>
 public class MonoBehaviour : Behaviour
 {
@@ -409,7 +409,7 @@ public static class Engine
         foreach (GameObject gameObject in gameObjects.ToList())
         {
             gameObject._destroyed = true;
-            gameObject._components.ForEach(c => c._destroyed = true);
+            gameObject._components.ForEach(c => { c._destroyed = true; Send(c, "OnDestroy"); });
             GameObject._scene.Remove(gameObject);
         }
     }

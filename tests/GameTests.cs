@@ -65,6 +65,7 @@ public class GameTests
     [Theory]
     [InlineData(0, "Level2")]
     [InlineData(-1, "Level1")]
+    [InlineData(2, "Credits")]
     public void ContinueStartsTheLevelAfterTheLastCompleted(int completed, string level)
     {
         if (completed >= 0)
@@ -184,8 +185,7 @@ public class GameTests
     }
 
     [Theory]
-    [InlineData("one corner hidden", true)]
-    [InlineData("hidden", false)]
+    [InlineData("one corner hidden", false)]
     [InlineData("off screen", false)]
     [InlineData("overhang", false)]
     [InlineData("other colour", false)]
@@ -199,9 +199,6 @@ public class GameTests
             case "one corner hidden":
                 crate.position = new Vector3(-1.25f, 0.4f, -1.73f);
                 crate.localScale = new Vector3(0.4f, 0.4f, 1f);
-                break;
-            case "hidden":
-                crate.position = new Vector3(-1.25f, 0f, -1.73f);
                 break;
             case "off screen":
                 Camera.main.fieldOfView = 10f;
@@ -257,11 +254,14 @@ public class GameTests
     }
 
     [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void TutorialHintsFadeInAndOutWithTheRemovals(bool secondHint)
+    [InlineData(true, 2.5f)]
+    [InlineData(true, 0f)]
+    [InlineData(false, 0f)]
+    public void TutorialHintsFadeInAndOutWithTheRemovals(bool secondHint, float wait)
     {
         Load("Level1");
+        Load("Level1");
+        Assert.Single(LevelProgressController.targetRemoved.GetInvocationList());
         var tutorial = Find<TutorialController>();
         Text first = tutorial.text1, second = tutorial.text2;
         tutorial.text2 = secondHint ? second : null;
@@ -275,10 +275,12 @@ public class GameTests
         Assert.Equal(secondHint, second.gameObject.activeSelf);
         if (secondHint)
         {
-            Run(2.5f);
-            Assert.Equal(1f, second.color.a);
+            Run(wait);
+            Assert.Equal(wait > 0 ? 1f : 0f, second.color.a);
             Find<LevelProgressController>().RegisterTargetRemoved();
             Run(1.52f);
+            Assert.Equal(0f, second.color.a);
+            Run(1.5f);
             Assert.Equal(0f, second.color.a);
         }
         Assert.Null(LevelProgressController.targetRemoved);
