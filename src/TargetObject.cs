@@ -130,7 +130,7 @@ public class TargetObject: MonoBehaviour
 
         Camera cam = Camera.main;
         _cameraPosition = Camera.main.transform.position;
-        bool isCached = false, isUniform = false, isAdjacent = false;
+        bool isUndecided = false, isOccluded = false, isMismatched = false;
         int occlusionCount = 0;
         float occlusionAmount = 0.0f;
         // With a step of 2 and 100 vertices, vertices 0, 2, ..., 98 are tested, so 50 samples.
@@ -148,7 +148,7 @@ public class TargetObject: MonoBehaviour
             // A vertex off screen cannot be judged, so the whole check fails this round.
             if (pointOutsideViewport)
             {
-                isCached = true;
+                isUndecided = true;
 
                 Vector3 direction = _currentVertex - _cameraPosition;
                 Debug.DrawRay(_cameraPosition, direction, Color.yellow, timeBetweenChecks);
@@ -172,7 +172,7 @@ public class TargetObject: MonoBehaviour
 
                     if (occlusionAmount > maxTargetOcclusion)
                     {
-                        isUniform = true;
+                        isOccluded = true;
                         break;
                     }
                 }
@@ -182,7 +182,7 @@ public class TargetObject: MonoBehaviour
                     // The ray hit something that is not a card 
                     if (rend == null)
                     {
-                        isCached = true;
+                        isUndecided = true;
 
                         Debug.DrawRay(_ray.origin, _ray.direction * _hitInfo.distance, Color.yellow);
 
@@ -203,7 +203,7 @@ public class TargetObject: MonoBehaviour
                         else
                         {
                             Debug.DrawRay(_ray.origin, _ray.direction * _hitInfo.distance, Color.red, timeBetweenChecks);
-                            isAdjacent = true;
+                            isMismatched = true;
                             break;
                         }
                     }
@@ -212,7 +212,7 @@ public class TargetObject: MonoBehaviour
             else
             {
                 // Nothing behind the vertex means the piece overhangs empty space.
-                isAdjacent = true;
+                isMismatched = true;
                 break;
             }
         }
@@ -223,7 +223,7 @@ public class TargetObject: MonoBehaviour
         // If all vertices are either occluded or shape is fully covered, 
         // remove the object from scene and make background of the same 
         // color as object
-        if (!isCached && !isAdjacent && !isUniform)
+        if (!isUndecided && !isMismatched && !isOccluded)
         {
             // Set first so later Update calls stop checking while the colour tween is running.
             _isActive = false;
