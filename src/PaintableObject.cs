@@ -21,11 +21,10 @@ public class PaintableObject : MonoBehaviour
 		
 		// populate initial vertex colors
 		_colors = new Color[_numVertices];
-		var white = Color.white;
 		
 		for (int i = 0; i < _numVertices; i++)
 		{
-			_colors[i] = white;
+			_colors[i] = Color.white;
 		}
 	}
 
@@ -50,12 +49,12 @@ public class PaintableObject : MonoBehaviour
 		System.Random r = new System.Random();
 
 		// set new color
-		var wfef = new WaitForEndOfFrame();
+		var endOfFrame = new WaitForEndOfFrame();
 		foreach (int i in Enumerable.Range(0, _numVertices).OrderBy(x=>r.Next()))
 		{
 			_colors[i] = paintColor;
 			// One vertex per frame, so painting takes as many frames as there are vertices.
-			yield return wfef;
+			yield return endOfFrame;
 			_meshFilter.mesh.colors = _colors;
 		}
 
