@@ -44,7 +44,7 @@ public class PickupObjectController : MonoBehaviour
         int w = Screen.width/2;
         int h = Screen.height/2;
         // Ray through the screen centre.
-        var screenRay = Camera.main.GetComponent<Camera>().ScreenPointToRay(new Vector3(w,h));
+        var screenRay = Camera.main.ScreenPointToRay(new Vector3(w,h));
 
         RaycastHit hit;
         if (Physics.Raycast(screenRay, out hit))
