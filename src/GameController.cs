@@ -35,7 +35,7 @@ public class GameController : MonoBehaviour
     {
         if (_levels.Length <= 0)
         {
-            Debug.LogError("No levels provided to the MenuController component");
+            Debug.LogError("No levels provided to the GameController component");
             return;
         }
 
