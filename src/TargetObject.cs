@@ -83,7 +83,7 @@ public class TargetObject: MonoBehaviour
 
         if (nextColorReference != null)
         {
-            _referenceParticleSystem = Instantiate(Resources.Load("ReferenceParticleSystem") as GameObject) as GameObject;
+            _referenceParticleSystem = Instantiate(Resources.Load("ReferenceParticleSystem") as GameObject);
             _referenceParticleSystem.transform.parent = nextColorReference.transform;
             _referenceParticleSystem.transform.position = Vector3.zero;
 

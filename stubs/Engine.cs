@@ -30,9 +30,9 @@ public class Object
     /// <summary>
     /// Puts a copy of a GameObject, with copies of its components, into the scene.
     /// </summary>
-    public static Object Instantiate(Object original)
+    public static T Instantiate<T>(T original) where T : Object
     {
-        var source = (GameObject)original;
+        var source = original as GameObject;
         var copy = new GameObject(source.name + "(Clone)");
         foreach (Component component in source._components.Where(c => !(c is Transform)))
         {
@@ -40,7 +40,7 @@ public class Object
             clone.gameObject = copy;
             copy._components.Add(clone);
         }
-        return copy;
+        return copy as T;
     }
 
     public static T[] FindObjectsOfType<T>() where T : Object
